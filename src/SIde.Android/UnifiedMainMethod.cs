@@ -1,0 +1,4 @@
+public static class globals
+{
+	public static bool isSaved = false;
+}
