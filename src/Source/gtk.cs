@@ -252,7 +252,7 @@ public partial class MainWindow: Gtk.Window
 		string topic = entry3.Text;
 		string remark = entry4.Text;
 
-		var pdf = PdfGenerator.GeneratePdf (string.Format (templateData, expno,wdate,topic,textview1.Buffer.Text,remark), PageSize.A4);
+		var pdf = PdfGenerator.GeneratePdf (string.Format (templateData, expno,wdate,topic,System.Net.WebUtility.HtmlEncode (textview1.Buffer.Text),remark), PageSize.A4);
 
 		pdf.Save ("PDF/pdf.pdf");
 				MessageDialog mee = new MessageDialog (this, DialogFlags.DestroyWithParent, MessageType.Info, ButtonsType.None, "Pdf file Sucessfully created as /PDF/pdf.pdf", new object[0]);

@@ -382,6 +382,10 @@ public partial class MainWindow
 		this.quitAction1.Activated += new System.EventHandler (this.onQuitmenubar);
 		this.convertAction.Activated += new System.EventHandler (this.onCNV);
 		this.redoAction1.Activated += new System.EventHandler (this.onUndoReseter);
+		this.newAction.Activated += new System.EventHandler (this.onNewCreate);
+		this.openAction.Activated += new System.EventHandler (this.onFileOpener);
+		this.saveAction.Activated += new System.EventHandler (this.onEverySave);
+		this.redoAction.Activated += new System.EventHandler (this.onUndoReseter);
 		this.indexAction.Activated += new System.EventHandler (this.onOverwriteActive);
 		this.combobox2.Changed += new System.EventHandler (this.showExamples);
 		this.button1.Clicked += new System.EventHandler (this.onProjectGenerate);
