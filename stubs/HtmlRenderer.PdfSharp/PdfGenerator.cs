@@ -116,8 +116,6 @@ namespace TheArtOfDev.HtmlRenderer.PdfSharp
 				} while (rest.Length > 0);
 			}
 			gfx?.Dispose ();
-			if (document.PageCount == 0)
-				document.AddPage ().Size = pageSize;
 			return document;
 		}
 	}
