@@ -72,7 +72,7 @@ namespace TheArtOfDev.HtmlRenderer.Core
 				}
 			}
 			if (line.Length > 0)
-				lines.Add (line.ToString ());
+				Flush ();
 			return lines;
 		}
 	}
