@@ -37,7 +37,7 @@ public partial class MainWindow: Gtk.Window
 			textview1.ModifyCursor (cf, co);
 
 		string filenam = File.ReadAllText ("sysfiles/filename.txt");
-			string filecontent = File.ReadAllText (filenam);
+			string filecontent = File.Exists (filenam) ? File.ReadAllText (filenam) : "";
 			textview1.Buffer.Text= filecontent;
 
 
@@ -144,6 +144,21 @@ public partial class MainWindow: Gtk.Window
 			mee.Show ();
 		} else {
 			string path = File.ReadAllText ("sysfiles/filename.txt");
+			if (path == "") {
+				FileChooserDialog FileSearch = new FileChooserDialog ("Choose file to save", this, FileChooserAction.Save, new object[] {
+					"Cancel",
+					ResponseType.Cancel,
+					"Save",
+					ResponseType.Accept
+				});
+				FileSearch.DoOverwriteConfirmation = true;
+				int snagit = FileSearch.Run ();
+				path = FileSearch.Filename;
+				FileSearch.Destroy ();
+				if (snagit != (int)ResponseType.Accept)
+					return;
+				File.WriteAllText ("sysfiles/filename.txt", path);
+			}
 			FileStream fs = new FileStream (path, FileMode.Create, FileAccess.Write);
 			StreamWriter sw = new StreamWriter (fs);
 			sw.Write (textview1.Buffer.Text);
@@ -161,6 +176,7 @@ public partial class MainWindow: Gtk.Window
 	protected void onNewCreate (object sender, EventArgs e)
 	{
 		textview1.Buffer.Text = "";
+		File.WriteAllText ("sysfiles/filename.txt", "");
 	}
 
 	protected void onCompilerRun (object sender, EventArgs e)
@@ -210,6 +226,7 @@ public partial class MainWindow: Gtk.Window
 
 	protected void showExamples (object sender, EventArgs e)
 	{
+		File.WriteAllText ("sysfiles/filename.txt", "");
 
 		try {
 			FileStream fs = new FileStream (this.combobox2.ActiveText, FileMode.Open, FileAccess.Read);
@@ -230,6 +247,7 @@ public partial class MainWindow: Gtk.Window
 		this.textview1.Buffer.Text = sr.ReadToEnd ();
 		fs.Close ();
 		sr.Close ();
+		File.WriteAllText ("sysfiles/filename.txt", "");
 	}
 
 	protected void onOverwriteActive (object sender, EventArgs e)

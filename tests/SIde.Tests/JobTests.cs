@@ -42,9 +42,9 @@ public class JobTests : IDisposable
 		Directory.Delete (folder, true);
 	}
 
-	T Field<T> (string name)
+	T Field<T> (string name, MainWindow of = null)
 	{
-		return (T)typeof (MainWindow).GetField (name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue (window);
+		return (T)typeof (MainWindow).GetField (name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue (of ?? window);
 	}
 
 	string Editor {
@@ -66,6 +66,26 @@ public class JobTests : IDisposable
 		return Gtk.Window.ListToplevels ().OfType<T> ().LastOrDefault (w => w.Visible);
 	}
 
+	// Picks the file in the chooser that the next action shows, then answers it.
+	static void Answer (string chosen, ResponseType answer)
+	{
+		GLib.Timeout.Add (100, () => {
+			var chooser = Shown<FileChooserDialog> ();
+			if (chooser == null)
+				return true;
+			if (chooser.Filename != chosen) {
+				chooser.SetCurrentFolder (Path.GetDirectoryName (chosen));
+				if (chooser.Action == FileChooserAction.Save)
+					chooser.CurrentName = Path.GetFileName (chosen);
+				else
+					chooser.SelectFilename (chosen);
+				return true;
+			}
+			chooser.Respond (answer);
+			return false;
+		});
+	}
+
 	static bool WaitFor (Func<bool> done)
 	{
 		for (int i = 0; i < 100 && !done (); i++)
@@ -85,6 +105,8 @@ public class JobTests : IDisposable
 		});
 		Assert.Equal (new[] { "Sample C Codes" }.Concat (Directory.GetFiles ("samples", "*.c")), listed);
 		Assert.Equal (DateTime.Now.ToShortDateString (), Field<Entry> ("entry2").Text);
+		File.WriteAllText ("sysfiles/filename.txt", "gone.c");
+		Assert.Equal ("", Field<TextView> ("textview1", new MainWindow ()).Buffer.Text);
 	}
 
 	[Fact]
@@ -106,17 +128,7 @@ public class JobTests : IDisposable
 			foreach (ResponseType answer in new[] { ResponseType.Cancel, ResponseType.Accept }) {
 				File.WriteAllText ("sysfiles/filename.txt", "sysfiles/intro.c");
 				Editor = "int before;";
-				GLib.Timeout.Add (100, () => {
-					var chooser = Shown<FileChooserDialog> ();
-					if (chooser == null)
-						return true;
-					if (chooser.Filename != chosen) {
-						chooser.SelectFilename (chosen);
-						return true;
-					}
-					chooser.Respond (answer);
-					return false;
-				});
+				Answer (chosen, answer);
 				Field<Gtk.Action> (action).Activate ();
 				bool accepted = answer == ResponseType.Accept;
 				Assert.Equal (accepted ? "int chosen;" : "int before;", Editor);
@@ -134,6 +146,22 @@ public class JobTests : IDisposable
 			Assert.Equal (Editor, File.ReadAllText ("sysfiles/intro.c"));
 			Assert.Equal ("Saved sysfiles/intro.c  Successfully !", Status);
 		}
+		// After New, Redo or a sample, Save asks for the file and leaves the one named before alone.
+		File.WriteAllText ("mine.c", "int mine;");
+		string chosen = Path.Combine (folder, "chosen.c");
+		foreach (System.Action replace in new System.Action[] { () => Field<Gtk.Action> ("newAction1").Activate (), () => Field<Gtk.Action> ("redoAction1").Activate (), () => Field<ComboBox> ("combobox2").Active = 1 }) {
+			foreach (ResponseType answer in new[] { ResponseType.Cancel, ResponseType.Accept }) {
+				Field<ComboBox> ("combobox2").Active = -1;
+				File.WriteAllText ("sysfiles/filename.txt", "mine.c");
+				File.Delete (chosen);
+				replace ();
+				Answer (chosen, answer);
+				Field<Gtk.Action> ("saveAction1").Activate ();
+				Assert.Equal ("int mine;", File.ReadAllText ("mine.c"));
+				Assert.Equal (answer == ResponseType.Accept ? Editor : null, File.Exists (chosen) ? File.ReadAllText (chosen) : null);
+			}
+		}
+		Assert.Equal (chosen, File.ReadAllText ("sysfiles/filename.txt"));
 	}
 
 	[Fact]
