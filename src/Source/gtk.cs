@@ -25,13 +25,13 @@ public partial class MainWindow: Gtk.Window
 			Gdk.Color.Parse ("green", ref cc);
 		Gdk.Color.Parse ("red", ref cf);
 
-			TextTag behoring = new TextTag (null);
-			textview1.Buffer.TagTable.Add (behoring);
+			TextTag boldTag = new TextTag (null);
+			textview1.Buffer.TagTable.Add (boldTag);
 			toolbar1.ModifyText (Gtk.StateType.Normal, cc);
-			behoring.Weight= Pango.Weight.Bold;
+			boldTag.Weight= Pango.Weight.Bold;
 
 			TextIter ITER = textview1.Buffer.GetIterAtLine (0);
-			textview1.Buffer.ApplyTag (behoring, ITER, textview1.Buffer.GetIterAtLine (0));    
+			textview1.Buffer.ApplyTag (boldTag, ITER, textview1.Buffer.GetIterAtLine (0));    
 
 			textview1.ModifyText (Gtk.StateType.Normal, co);
 			textview1.ModifyCursor (cf, co);
@@ -93,12 +93,12 @@ public partial class MainWindow: Gtk.Window
 			sw.Flush ();
 			sw.Close ();
 			fs.Close ();
-			Process tommy = new Process ();
-			tommy.StartInfo.CreateNoWindow = true;
-			tommy.StartInfo.Arguments = "/C start sun.exe -run run.c";
-			tommy.StartInfo.FileName = "cmd";
-			tommy.StartInfo.UseShellExecute = false;
-			tommy.Start ();
+			Process process = new Process ();
+			process.StartInfo.CreateNoWindow = true;
+			process.StartInfo.Arguments = "/C start sun.exe -run run.c";
+			process.StartInfo.FileName = "cmd";
+			process.StartInfo.UseShellExecute = false;
+			process.Start ();
 		} catch (Exception es) {
 			Console.WriteLine (es);
 
@@ -121,8 +121,8 @@ public partial class MainWindow: Gtk.Window
 		FileSearch.Filter.AddPattern ("*.txt");
 		FileSearch.Show ();
 
-		int snagit = FileSearch.Run ();
-		if (snagit == (int)ResponseType.Accept) {
+		int response = FileSearch.Run ();
+		if (response == (int)ResponseType.Accept) {
 			string filename = FileSearch.Filename;
 			File.WriteAllText ("sysfiles/filename.txt", filename);
 			string txt = File.ReadAllText (filename);
@@ -152,10 +152,10 @@ public partial class MainWindow: Gtk.Window
 					ResponseType.Accept
 				});
 				FileSearch.DoOverwriteConfirmation = true;
-				int snagit = FileSearch.Run ();
+				int response = FileSearch.Run ();
 				path = FileSearch.Filename;
 				FileSearch.Destroy ();
-				if (snagit != (int)ResponseType.Accept)
+				if (response != (int)ResponseType.Accept)
 					return;
 				File.WriteAllText ("sysfiles/filename.txt", path);
 			}
@@ -182,12 +182,12 @@ public partial class MainWindow: Gtk.Window
 	protected void onCompilerRun (object sender, EventArgs e)
 	{
 		string path = File.ReadAllText ("sysfiles/filename.txt");
-		Process tommy = new Process ();
-		tommy.StartInfo.CreateNoWindow = true;
-		tommy.StartInfo.Arguments = "/C start sun.exe -c \"" + path + "\"";
-		tommy.StartInfo.FileName = "cmd";
-		tommy.StartInfo.UseShellExecute = false;
-		tommy.Start ();
+		Process process = new Process ();
+		process.StartInfo.CreateNoWindow = true;
+		process.StartInfo.Arguments = "/C start sun.exe -c \"" + path + "\"";
+		process.StartInfo.FileName = "cmd";
+		process.StartInfo.UseShellExecute = false;
+		process.Start ();
 
 		MessageDialog mee = new MessageDialog (this, DialogFlags.DestroyWithParent, MessageType.Info, ButtonsType.Close, "Successfully compiled :)  you can run it now !", new object[0]);
 		mee.Show ();
@@ -202,8 +202,8 @@ public partial class MainWindow: Gtk.Window
 
 	protected void onCNV (object sender, EventArgs e)
 	{
-		string pin = textview1.Buffer.Text;
-		string output = "// author : \n//  date and time  : " + (DateTime.Now.ToString () + " \n#include <stdio.h>\nvoid main() {" + pin + " \n getch() ; \n} \n");
+		string code = textview1.Buffer.Text;
+		string output = "// author : \n//  date and time  : " + (DateTime.Now.ToString () + " \n#include <stdio.h>\nvoid main() {" + code + " \n getch() ; \n} \n");
 		textview1.Buffer.Text = output;
 	}
 
