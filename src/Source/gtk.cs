@@ -1,7 +1,6 @@
 using System;
 using Gtk;
 using System.IO;
-using System.Linq;
 using System.Diagnostics;
 using PdfSharp;
 using TheArtOfDev;
@@ -9,7 +8,6 @@ using TheArtOfDev.HtmlRenderer.Core.Entities;
 using TheArtOfDev.HtmlRenderer.PdfSharp;
 using TheArtOfDev.HtmlRenderer.Core;
 using Gdk;
-using System.IO;
 using Pango;
 
 
@@ -44,7 +42,7 @@ public partial class MainWindow: Gtk.Window
 			this.statusbar1.Push (1, "opened " + filenam);
 
 
-			String[] examples = Directory.GetFiles ("samples", "*.c").ToArray ();
+			String[] examples = Directory.GetFiles ("samples", "*.c");
 			foreach (String exampl in examples) {
 				this.combobox2.AppendText (exampl);
 			}
@@ -140,7 +138,7 @@ public partial class MainWindow: Gtk.Window
 	protected void onEverySave (object sender, EventArgs e)///On Clicked Save
 	{
 		if (globals.isSaved) {
-			MessageDialog mee = new MessageDialog (this, DialogFlags.Modal, MessageType.Error, ButtonsType.None, "Please save before running it :(", new object[0]);
+			MessageDialog mee = new MessageDialog (this, DialogFlags.Modal, MessageType.Error, ButtonsType.None, "Please save before running it :(");
 			mee.Show ();
 		} else {
 			string path = File.ReadAllText ("sysfiles/filename.txt");
@@ -166,7 +164,7 @@ public partial class MainWindow: Gtk.Window
 			sw.Close ();
 			fs.Close ();
 
-			MessageDialog mee = new MessageDialog (this, DialogFlags.Modal, MessageType.Info, ButtonsType.None, "Success ! Your File Is Saved to " + path + " :)", new object[0]);
+			MessageDialog mee = new MessageDialog (this, DialogFlags.Modal, MessageType.Info, ButtonsType.None, "Success ! Your File Is Saved to " + path + " :)");
 			mee.Show ();
 			this.statusbar1.Push (4, "Saved " + path + "  Successfully !");
 		}
@@ -189,7 +187,7 @@ public partial class MainWindow: Gtk.Window
 		process.StartInfo.UseShellExecute = false;
 		process.Start ();
 
-		MessageDialog mee = new MessageDialog (this, DialogFlags.DestroyWithParent, MessageType.Info, ButtonsType.Close, "Successfully compiled :)  you can run it now !", new object[0]);
+		MessageDialog mee = new MessageDialog (this, DialogFlags.DestroyWithParent, MessageType.Info, ButtonsType.Close, "Successfully compiled :)  you can run it now !");
 		mee.Show ();
 		this.statusbar1.Push (3, "Compiled " + path + "successfully ");
 	}
@@ -273,12 +271,12 @@ public partial class MainWindow: Gtk.Window
 		var pdf = PdfGenerator.GeneratePdf (string.Format (templateData, expno,wdate,topic,System.Net.WebUtility.HtmlEncode (textview1.Buffer.Text),remark), PageSize.A4);
 
 		pdf.Save ("PDF/pdf.pdf");
-				MessageDialog mee = new MessageDialog (this, DialogFlags.DestroyWithParent, MessageType.Info, ButtonsType.None, "Pdf file Sucessfully created as /PDF/pdf.pdf", new object[0]);
+				MessageDialog mee = new MessageDialog (this, DialogFlags.DestroyWithParent, MessageType.Info, ButtonsType.None, "Pdf file Sucessfully created as /PDF/pdf.pdf");
 		mee.Show ();
 				statusbar1.Push (6, "Generated pdf pdf.pdf");
 			}
 			catch (Exception io) {
-				MessageDialog me = new MessageDialog (this, DialogFlags.DestroyWithParent, MessageType.Error, ButtonsType.None, "Error Occured . Maybe the destination file is open ", new object[0]);
+				MessageDialog me = new MessageDialog (this, DialogFlags.DestroyWithParent, MessageType.Error, ButtonsType.None, "Error Occured . Maybe the destination file is open ");
 				me.Show ();
 			}
 	
